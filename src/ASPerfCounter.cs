@@ -5,7 +5,7 @@ namespace MDXStudio
 {
     /// <summary>
     /// Reads one Analysis Services performance counter before and after a query; any setup failure
-    /// leaves the counter null so Start and Finish do nothing.
+    /// leaves the counter null so Start and Finish do nothing, and stores -1 so the value shows "?".
     /// </summary>
     class ASPerfCounter
     {
@@ -76,6 +76,7 @@ namespace MDXStudio
             catch
             {
                 m_CounterObject = null;
+                m_Value = -1;
             }
         }
 

@@ -128,11 +128,11 @@ namespace MDXStudio
                 node.ImageIndex = GetImageIndex();
                 int nNonAggregateSubEvents = 0;
                 long durationOtherSubEvents = 0L;
-                // Only the first 101 children are drawn, with indexes 0 to 100; the durations of
+                // Only the first 100 children are drawn, with indexes 0 to 99; the durations of
                 // the rest are summed into one summary row.
                 foreach (TWEvent e in m_SubEvents)
                 {
-                    if (nNonAggregateSubEvents <= 100)
+                    if (nNonAggregateSubEvents < 100)
                         e.Visualize(node);
                     else
                         durationOtherSubEvents += e.Duration;

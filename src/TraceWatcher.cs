@@ -230,13 +230,16 @@ namespace MDXStudio
         {
             if (m_CurrentEvent != null)
             {
-                // Unlike the other end handlers, this loop does not stop at null, so it needs a
-                // serialize node above the current one.
-                while (m_CurrentEvent.GetType() != typeof(TWSerialize))
+                // Like the other end handlers, this loop stops at null when no serialize node is
+                // open above the current one.
+                while (m_CurrentEvent != null && m_CurrentEvent.GetType() != typeof(TWSerialize))
                 {
                     ResetCurrentEvent();
                 }
-                m_CurrentEvent.Duration = e.Duration;
+                if (m_CurrentEvent != null)
+                {
+                    m_CurrentEvent.Duration = e.Duration;
+                }
                 ResetCurrentEvent();
             }
         }

@@ -1,0 +1,305 @@
+// Stand-in for the AMO library (Microsoft.AnalysisServices, not served): talks to the stand-in server stubs/xmla_server.py.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace Microsoft.AnalysisServices
+{
+    public enum TraceEventClass
+    {
+        QueryBegin, QueryEnd, QuerySubcube, QuerySubcubeVerbose, ProgressReportEnd, CalculateNonEmptyBegin,
+        CalculateNonEmptyEnd, ExecuteMdxScriptBegin, ExecuteMdxScriptEnd, SerializeResultsBegin, SerializeResultsEnd
+    }
+
+    public enum TraceEventSubclass
+    {
+        MdxQuery, QueryCellsBegin, SubcubeVerboseEnd, NonCacheData, CacheData
+    }
+
+    public enum TraceColumn
+    {
+        EventClass, EventSubclass, TextData, Duration, ObjectName, ObjectPath
+    }
+
+    public delegate void TraceEventHandler(object sender, TraceEventArgs e);
+
+    public class TraceEventArgs : EventArgs
+    {
+        public TraceEventClass EventClass { get; internal set; }
+        public TraceEventSubclass EventSubclass { get; internal set; }
+        public string TextData { get; internal set; }
+        public long Duration { get; internal set; }
+        public string ObjectName { get; internal set; }
+        public string ObjectPath { get; internal set; }
+    }
+
+    public class Server
+    {
+        internal Uri m_Uri;
+
+        public DatabaseCollection Databases { get; } = new DatabaseCollection();
+        public TraceCollection Traces { get; }
+        public string Name { get; private set; }
+        public bool Connected { get; private set; }
+
+        public Server()
+        {
+            Traces = new TraceCollection(this);
+        }
+
+        public void Connect(string connectionString)
+        {
+            // Only Data Source counts, e.g. "Data Source=http://127.0.0.1:8080/xmla"
+            string source = null;
+            foreach (string part in connectionString.Split(';'))
+            {
+                string[] pair = part.Split(new char[] { '=' }, 2);
+                if (pair.Length == 2 && pair[0].Trim().Equals("Data Source", StringComparison.OrdinalIgnoreCase))
+                    source = pair[1].Trim();
+            }
+            if (source == null || !Uri.TryCreate(source, UriKind.Absolute, out m_Uri))
+                throw new ArgumentException("The connection string names no server URL (Data Source=http://host:port/xmla): " + connectionString);
+            string[] lines = Get("/meta");
+            Databases.Clear();
+            Name = lines[0];
+            for (int i = 1; i < lines.Length; i++)
+            {
+                // database, cube, measure group
+                string[] f = lines[i].Split('\t');
+                Database d = Databases.Find(x => x.Name == f[0]);
+                if (d == null)
+                    Databases.Add(d = new Database { Name = f[0] });
+                Cube c = d.Cubes.Find(x => x.Name == f[1]);
+                if (c == null)
+                    d.Cubes.Add(c = new Cube { Name = f[1] });
+                c.MeasureGroups.Add(new MeasureGroup { Name = f[2] });
+            }
+            Connected = true;
+        }
+
+        public void Disconnect()
+        {
+            foreach (Trace t in Traces.ToArray())
+                t.Stop();
+            Connected = false;
+        }
+
+        internal string[] Get(string path)
+        {
+            try
+            {
+                using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
+                {
+                    return client.DownloadString(new Uri(m_Uri, path)).TrimEnd('\n').Split('\n');
+                }
+            }
+            catch (WebException e)
+            {
+                throw new Exception(string.Format("Cannot reach the Analysis Services server at {0}: {1}", m_Uri, e.Message), e);
+            }
+        }
+    }
+
+    public class NamedList<T> : List<T> where T : class
+    {
+        Func<T, string> m_Name;
+
+        internal NamedList(Func<T, string> name)
+        {
+            m_Name = name;
+        }
+
+        public T this[string name]
+        {
+            get
+            {
+                T item = Find(x => m_Name(x) == name);
+                if (item == null)
+                    throw new KeyNotFoundException(string.Format("'{0}' was not found on the server.", name));
+                return item;
+            }
+        }
+    }
+
+    public class DatabaseCollection : NamedList<Database>
+    {
+        internal DatabaseCollection() : base(x => x.Name) { }
+    }
+
+    public class CubeCollection : NamedList<Cube>
+    {
+        internal CubeCollection() : base(x => x.Name) { }
+    }
+
+    public class MeasureGroupCollection : NamedList<MeasureGroup>
+    {
+        internal MeasureGroupCollection() : base(x => x.Name) { }
+    }
+
+    public class Database
+    {
+        public string Name { get; set; }
+        public CubeCollection Cubes { get; } = new CubeCollection();
+    }
+
+    public class Cube
+    {
+        public string Name { get; set; }
+        public MeasureGroupCollection MeasureGroups { get; } = new MeasureGroupCollection();
+    }
+
+    public class MeasureGroup
+    {
+        public string Name { get; set; }
+    }
+
+    public class TraceCollection : NamedList<Trace>
+    {
+        Server m_Server;
+
+        internal TraceCollection(Server server) : base(x => x.Name)
+        {
+            m_Server = server;
+        }
+
+        public Trace Add(string name)
+        {
+            Trace t = new Trace(m_Server, name);
+            Add(t);
+            return t;
+        }
+    }
+
+    public class TraceEventCollection : List<TraceEvent>
+    {
+        public TraceEvent Add(TraceEventClass eventClass)
+        {
+            TraceEvent e = new TraceEvent(eventClass);
+            Add(e);
+            return e;
+        }
+    }
+
+    public class TraceColumnCollection : List<TraceColumn> { }
+
+    public class TraceEvent
+    {
+        internal TraceEventClass m_Class;
+
+        internal TraceEvent(TraceEventClass eventClass)
+        {
+            m_Class = eventClass;
+        }
+
+        public TraceColumnCollection Columns { get; } = new TraceColumnCollection();
+    }
+
+    public class Trace
+    {
+        Server m_Server;
+        Thread m_Thread;
+        volatile bool m_Running;
+
+        public string Name { get; private set; }
+        public TraceEventCollection Events { get; } = new TraceEventCollection();
+        public event TraceEventHandler OnEvent;
+
+        internal Trace(Server server, string name)
+        {
+            m_Server = server;
+            Name = name;
+        }
+
+        // The definition lives here, so there is nothing to send.
+        public void Update() { }
+
+        public void Start()
+        {
+            if (m_Running)
+                return;
+            // Only events after this point are delivered: the first line of the answer is the last id.
+            long after = long.Parse(m_Server.Get("/trace?after=" + long.MaxValue)[0]);
+            m_Running = true;
+            m_Thread = new Thread(() => Poll(after)) { IsBackground = true, Name = "Trace " + Name };
+            m_Thread.Start();
+        }
+
+        public void Stop()
+        {
+            m_Running = false;
+            if (m_Thread != null && m_Thread != Thread.CurrentThread)
+                m_Thread.Join();
+            m_Thread = null;
+        }
+
+        public void Drop()
+        {
+            Stop();
+            m_Server.Traces.Remove(this);
+        }
+
+        void Poll(long after)
+        {
+            while (m_Running)
+            {
+                string[] lines;
+                try
+                {
+                    lines = m_Server.Get("/trace?after=" + after);
+                }
+                catch (Exception)
+                {
+                    // the server may be restarting; try again
+                    Thread.Sleep(1000);
+                    continue;
+                }
+                for (int i = 1; i < lines.Length && m_Running; i++)
+                {
+                    // id, class, subclass, text, duration, object name, object path
+                    string[] f = lines[i].Split('\t');
+                    after = long.Parse(f[0]);
+                    TraceEventClass c;
+                    if (!Enum.TryParse(f[1], out c))
+                        continue;
+                    TraceEvent wanted = Events.Find(x => x.m_Class == c);
+                    if (wanted == null)
+                        continue;
+                    TraceEventArgs e = new TraceEventArgs { EventClass = c };
+                    TraceEventSubclass s;
+                    if (wanted.Columns.Contains(TraceColumn.EventSubclass) && Enum.TryParse(f[2], out s))
+                        e.EventSubclass = s;
+                    if (wanted.Columns.Contains(TraceColumn.TextData))
+                        e.TextData = Unescape(f[3]);
+                    if (wanted.Columns.Contains(TraceColumn.Duration))
+                        e.Duration = long.Parse(f[4]);
+                    if (wanted.Columns.Contains(TraceColumn.ObjectName))
+                        e.ObjectName = Unescape(f[5]);
+                    if (wanted.Columns.Contains(TraceColumn.ObjectPath))
+                        e.ObjectPath = Unescape(f[6]);
+                    TraceEventHandler handler = OnEvent;
+                    if (handler != null)
+                        handler(this, e);
+                }
+                Thread.Sleep(200);
+            }
+        }
+
+        static string Unescape(string s)
+        {
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < s.Length; i++)
+            {
+                char ch = s[i];
+                if (ch == '\\' && i + 1 < s.Length)
+                {
+                    ch = s[++i];
+                    ch = ch == 't' ? '\t' : ch == 'n' ? '\n' : ch == 'r' ? '\r' : ch;
+                }
+                sb.Append(ch);
+            }
+            return sb.ToString();
+        }
+    }
+}
