@@ -15,6 +15,7 @@ namespace MDXStudio
 
         public ASPerfCounter(string server, string version, string category, string name, string description)
         {
+            m_Description = description;
             try
             {
                 m_CounterObject = new PerformanceCounter();
@@ -67,7 +68,6 @@ namespace MDXStudio
 
                 m_CounterObject.CategoryName = strCategoryName;
                 m_CounterObject.CounterName = name;
-                m_Description = description;
 
                 // Primes the counter so a missing category or counter throws here and is caught,
                 // rather than failing later.

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace Microsoft.AnalysisServices
@@ -35,13 +36,12 @@ namespace Microsoft.AnalysisServices
         public string ObjectPath { get; internal set; }
     }
 
-    public class Server
+    public class Server : NamedComponent
     {
         internal Uri m_Uri;
 
         public DatabaseCollection Databases { get; } = new DatabaseCollection();
         public TraceCollection Traces { get; }
-        public string Name { get; private set; }
         public bool Connected { get; private set; }
 
         public Server()
@@ -52,14 +52,8 @@ namespace Microsoft.AnalysisServices
         public void Connect(string connectionString)
         {
             // Only Data Source counts, e.g. "Data Source=http://127.0.0.1:8080/xmla"
-            string source = null;
-            foreach (string part in connectionString.Split(';'))
-            {
-                string[] pair = part.Split(new char[] { '=' }, 2);
-                if (pair.Length == 2 && pair[0].Trim().Equals("Data Source", StringComparison.OrdinalIgnoreCase))
-                    source = pair[1].Trim();
-            }
-            if (source == null || !Uri.TryCreate(source, UriKind.Absolute, out m_Uri))
+            Match m = Regex.Match(connectionString, @"Data Source\s*=\s*([^;]+)", RegexOptions.IgnoreCase);
+            if (!m.Success || !Uri.TryCreate(m.Groups[1].Value.Trim(), UriKind.Absolute, out m_Uri))
                 throw new ArgumentException("The connection string names no server URL (Data Source=http://host:port/xmla): " + connectionString);
             string[] lines = Get("/meta");
             Databases.Clear();
@@ -102,64 +96,43 @@ namespace Microsoft.AnalysisServices
         }
     }
 
-    public class NamedList<T> : List<T> where T : class
+    public class NamedComponent
     {
-        Func<T, string> m_Name;
+        public string Name { get; set; }
+    }
 
-        internal NamedList(Func<T, string> name)
-        {
-            m_Name = name;
-        }
-
+    public class NamedList<T> : List<T> where T : NamedComponent
+    {
         public T this[string name]
         {
             get
             {
-                T item = Find(x => m_Name(x) == name);
-                if (item == null)
-                    throw new KeyNotFoundException(string.Format("'{0}' was not found on the server.", name));
-                return item;
+                return Find(x => x.Name == name) ?? throw new KeyNotFoundException(string.Format("'{0}' was not found on the server.", name));
             }
         }
     }
 
-    public class DatabaseCollection : NamedList<Database>
-    {
-        internal DatabaseCollection() : base(x => x.Name) { }
-    }
+    public class DatabaseCollection : NamedList<Database> { }
+    public class CubeCollection : NamedList<Cube> { }
+    public class MeasureGroupCollection : NamedList<MeasureGroup> { }
 
-    public class CubeCollection : NamedList<Cube>
+    public class Database : NamedComponent
     {
-        internal CubeCollection() : base(x => x.Name) { }
-    }
-
-    public class MeasureGroupCollection : NamedList<MeasureGroup>
-    {
-        internal MeasureGroupCollection() : base(x => x.Name) { }
-    }
-
-    public class Database
-    {
-        public string Name { get; set; }
         public CubeCollection Cubes { get; } = new CubeCollection();
     }
 
-    public class Cube
+    public class Cube : NamedComponent
     {
-        public string Name { get; set; }
         public MeasureGroupCollection MeasureGroups { get; } = new MeasureGroupCollection();
     }
 
-    public class MeasureGroup
-    {
-        public string Name { get; set; }
-    }
+    public class MeasureGroup : NamedComponent { }
 
     public class TraceCollection : NamedList<Trace>
     {
         Server m_Server;
 
-        internal TraceCollection(Server server) : base(x => x.Name)
+        internal TraceCollection(Server server)
         {
             m_Server = server;
         }
@@ -196,13 +169,12 @@ namespace Microsoft.AnalysisServices
         public TraceColumnCollection Columns { get; } = new TraceColumnCollection();
     }
 
-    public class Trace
+    public class Trace : NamedComponent
     {
         Server m_Server;
         Thread m_Thread;
         volatile bool m_Running;
 
-        public string Name { get; private set; }
         public TraceEventCollection Events { get; } = new TraceEventCollection();
         public event TraceEventHandler OnEvent;
 
@@ -257,7 +229,7 @@ namespace Microsoft.AnalysisServices
                 }
                 for (int i = 1; i < lines.Length && m_Running; i++)
                 {
-                    // id, class, subclass, text, duration, object name, object path
+                    // id, class, subclass, text, duration, object name, object path; the server escapes \\ \t \n \r
                     string[] f = lines[i].Split('\t');
                     after = long.Parse(f[0]);
                     TraceEventClass c;
@@ -271,35 +243,19 @@ namespace Microsoft.AnalysisServices
                     if (wanted.Columns.Contains(TraceColumn.EventSubclass) && Enum.TryParse(f[2], out s))
                         e.EventSubclass = s;
                     if (wanted.Columns.Contains(TraceColumn.TextData))
-                        e.TextData = Unescape(f[3]);
+                        e.TextData = Regex.Unescape(f[3]);
                     if (wanted.Columns.Contains(TraceColumn.Duration))
                         e.Duration = long.Parse(f[4]);
                     if (wanted.Columns.Contains(TraceColumn.ObjectName))
-                        e.ObjectName = Unescape(f[5]);
+                        e.ObjectName = Regex.Unescape(f[5]);
                     if (wanted.Columns.Contains(TraceColumn.ObjectPath))
-                        e.ObjectPath = Unescape(f[6]);
+                        e.ObjectPath = Regex.Unescape(f[6]);
                     TraceEventHandler handler = OnEvent;
                     if (handler != null)
                         handler(this, e);
                 }
                 Thread.Sleep(200);
             }
-        }
-
-        static string Unescape(string s)
-        {
-            StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < s.Length; i++)
-            {
-                char ch = s[i];
-                if (ch == '\\' && i + 1 < s.Length)
-                {
-                    ch = s[++i];
-                    ch = ch == 't' ? '\t' : ch == 'n' ? '\n' : ch == 'r' ? '\r' : ch;
-                }
-                sb.Append(ch);
-            }
-            return sb.ToString();
         }
     }
 }

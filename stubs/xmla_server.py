@@ -1,11 +1,17 @@
-# Stand-in for an Analysis Services server: XMLA over HTTP on 127.0.0.1, answering from the sample cube in sample_cube.json.
-import collections, json, os, re, socket, sys, threading, time, uuid
+# Stand-in for an Analysis Services server: XMLA over HTTP on 127.0.0.1, answering from the sample cube below.
+import collections, re, socket, sys, threading, time, types, uuid
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from xml.sax.saxutils import escape
 
-DATA = json.load(open(os.path.join(os.path.dirname(os.path.abspath(__file__)), 'sample_cube.json')))
-CATALOG, CUBE, MG = DATA['catalog'], DATA['cube'], DATA['measureGroup']
+# the sample cube: each fact row is (category, year, amount, quantity); a partition holds the rows of one year
+CATALOG, CUBE, MG = 'Sample', 'Sales', 'Sales'
+HIERARCHIES = [('Product', 'Category', ['Bikes', 'Clothing', 'Accessories']), ('Date', 'Year', ['2023', '2024'])]
+MEASURE_NAMES = ['Amount', 'Quantity']
+PARTITIONS = [('Sales 2023', 1, '2023'), ('Sales 2024', 1, '2024')]  # name, column, value
+FACTS = [('Bikes', '2023', 1200, 2), ('Bikes', '2023', 2500, 4), ('Bikes', '2024', 3100, 5), ('Bikes', '2024', 900, 1),
+         ('Clothing', '2023', 150, 6), ('Clothing', '2023', 80, 3), ('Clothing', '2024', 210, 7), ('Clothing', '2024', 95, 4),
+         ('Accessories', '2023', 40, 8), ('Accessories', '2024', 65, 10), ('Accessories', '2024', 30, 5), ('Accessories', '2024', 12.5, 1)]
 SERVER = socket.gethostname()
 
 
@@ -31,23 +37,21 @@ class Hier:
 
 # the cube; NAMES maps lower-case unique names and their aliases to hierarchies, members and levels ('level' nodes)
 MEASURES = Hier('Measures')
-MEASURES.members = [Member(MEASURES, '[Measures].[%s]' % d['name'], d['name'], '[Measures].[MeasuresLevel]', 0, d['column'])
-                    for d in DATA['measures']]
+MEASURES.members = [Member(MEASURES, '[Measures].[%s]' % n, n, '[Measures].[MeasuresLevel]', 0, len(HIERARCHIES) + i)
+                    for i, n in enumerate(MEASURE_NAMES)]
 MEASURES.default = MEASURES.members[0]
 HIERS, LEVELS = [], [(MEASURES, 'MeasuresLevel', 0, MEASURES.members)]
-for d in DATA['hierarchies']:
-    h = Hier(d['dimension'], d['name'], d['column'])
+for column, (dimension, name, keys) in enumerate(HIERARCHIES):
+    h = Hier(dimension, name, column)
     h.default = Member(h, h.uname + '.[All]', 'All', h.uname + '.[(All)]', 0)
     leaf = '%s.[%s]' % (h.uname, h.name)
-    h.members = h.default.children = [Member(h, '%s.&[%s]' % (h.uname, v), v, leaf, 1, v) for v in d['members']]
+    h.members = h.default.children = [Member(h, '%s.&[%s]' % (h.uname, v), v, leaf, 1, v) for v in keys]
     HIERS.append(h)
     LEVELS += [(h, '(All)', 0, [h.default]), (h, h.name, 1, h.members)]
 HIERS.append(MEASURES)
 NAMES = {('%s.[%s]' % (h.uname, n)).lower(): ('level', ms) for h, n, _, ms in LEVELS}
 NAMES.update({('%s.%s[%s]' % (a, k, m.key)).lower(): m for h in HIERS[:-1] for m in h.members for a in (h.uname, m.level) for k in ('', '&')})
 NAMES.update({x.uname.lower(): x for h in HIERS for x in [h, h.default] + h.members})
-NAMES.update({('[%s]' % h.dim).lower(): h for h in HIERS})
-FACTS = [dict(zip(DATA['columns'], row)) for row in DATA['facts']]
 
 # trace: the last events, each (id, class, subclass, text, duration ms, object name, object path)
 TRACE, TRACE_LOCK, TRACE_ID = collections.deque(maxlen=500), threading.Lock(), [0]
@@ -66,8 +70,8 @@ def ms(start):
 # MDX parser; nodes are tuples (kind, ...)
 TOKEN = re.compile(r"\s+|--[^\n]*|//[^\n]*|/\*.*?\*/|(&?\[(?:[^\]]|\]\])*\])|(\d+(?:\.\d*)?(?:[eE][-+]?\d+)?)"
                    r"|('(?:[^']|'')*'|\"(?:[^\"]|\"\")*\")|([A-Za-z_]\w*)|(<=|>=|<>|[-+*/(){},.=<>;])", re.S)
-SUFFIXES = {'MEMBERS', 'CHILDREN', 'NAME', 'UNIQUENAME', 'CURRENTMEMBER', 'ITEM'}
-AXES = ['COLUMNS', 'ROWS', 'PAGES', 'SECTIONS', 'CHAPTERS']
+SUFFIXES = {'MEMBERS', 'CHILDREN', 'NAME', 'CURRENTMEMBER', 'ITEM'}
+AXES = ['COLUMNS', 'ROWS', 'PAGES']
 
 
 class Parser:
@@ -97,39 +101,31 @@ class Parser:
             if not self.kw(word):
                 raise Fault("Query: Syntax error: expected %s but found '%s'." % (word, self.peek()[1] or 'the end'))
 
-    def end(self, result):
+    def statement(self):
+        word = self.kw('WITH', 'SELECT', 'CREATE', 'DROP', 'ALTER')
+        if word == 'WITH':
+            defs = self.definitions()
+            self.need('SELECT')
+            result = self.select(defs)
+        elif word == 'SELECT':
+            result = self.select([])
+        elif word == 'CREATE' and self.kw('SUBCUBE'):
+            result = ('subcube', self.name(), self.need('AS ( SELECT') or self.select([]))
+            self.need(')')
+        elif word == 'CREATE':
+            self.kw('SESSION')
+            result = ('create', self.definitions())
+        elif word == 'DROP':
+            result = ('drop', self.need('SUBCUBE') or self.name())
+        elif word == 'ALTER':
+            result = ('alter', self.need('CUBE') or self.name(), self.need('UPDATE DIMENSION') or self.name(),
+                      self.need(', DEFAULT_MEMBER =') or self.expr())
+        else:
+            raise Fault("Query: The statement could not be read near '%s'." % self.peek()[1])
         self.kw(';')
         if self.peek()[0] != 'e':
             raise Fault("Query: Syntax error near '%s'." % self.peek()[1])
         return result
-
-    def statement(self):
-        if self.kw('WITH'):
-            defs = self.definitions()
-            self.need('SELECT')
-            return self.end(self.select(defs))
-        if self.kw('SELECT'):
-            return self.end(self.select([]))
-        if self.kw('CREATE'):
-            self.kw('SESSION')
-            if not self.kw('SUBCUBE'):
-                return self.end(('create', self.definitions()))
-            cube = self.name()
-            self.need('AS ( SELECT')
-            select = self.select([])
-            self.need(')')
-            return self.end(('subcube', cube, select))
-        if self.kw('DROP'):
-            self.need('SUBCUBE')
-            return self.end(('drop', self.name()))
-        if self.kw('ALTER'):
-            self.need('CUBE')
-            cube = self.name()
-            self.need('UPDATE DIMENSION')
-            hier = self.name()
-            self.need(', DEFAULT_MEMBER =')
-            return self.end(('alter', cube, hier, self.expr()))
-        raise Fault("Query: The statement could not be read near '%s'." % self.peek()[1])
 
     def definitions(self):
         defs = []
@@ -224,12 +220,6 @@ class Parser:
         return items
 
 
-# evaluation
-class Session:
-    def __init__(self):
-        self.members, self.sets, self.subcube, self.defaults = {}, {}, {}, {}
-
-
 class Query:
     def __init__(self, session):
         self.session = session
@@ -245,9 +235,8 @@ class Query:
                 continue
             hier = lookup(self, parts[:-1]) if len(parts) > 1 else None
             if not isinstance(hier, Hier):
-                raise Fault("The calculated member '%s' must name a hierarchy of the cube '%s'." % (uname, CUBE))
-            level = '[Measures].[MeasuresLevel]' if hier is MEASURES else hier.default.level
-            into.members[uname.lower()] = Member(hier, uname, parts[-1][1:-1].replace(']]', ']'), level, 0, None, node)
+                raise Fault("The calculated member '%s' must name a hierarchy." % uname)
+            into.members[uname.lower()] = Member(hier, uname, parts[-1][1:-1].replace(']]', ']'), hier.default.level, 0, None, node)
 
     def base(self):
         return {**{h: h.default for h in HIERS}, **self.session.defaults}
@@ -262,23 +251,23 @@ class Query:
         return [m for m in members if m.key is None or self.allowed(m)]
 
     def read(self, coords):
-        """Facts of a cell. Each partition is read once per query; the reads and the subcube are traced."""
+        """Facts of a cell; partitions are read (and traced) once per query."""
         filters = {h: self.allowed(coords[h]) for h in HIERS if h is not MEASURES}
         keys = {h.column: k for h, k in filters.items()}
-        wanted = [p for p in DATA['partitions'] if keys.get(p['column']) is None or p['value'] in keys[p['column']]]
-        missing = [p for p in wanted if p['name'] not in self.partitions]
+        wanted = [p for p in PARTITIONS if keys.get(p[1]) is None or p[2] in keys[p[1]]]
+        missing = [p for p in wanted if p[0] not in self.partitions]
         if missing:
             start = time.perf_counter()
-            for p in missing:
+            for name, column, value in missing:
                 t = time.perf_counter()
-                self.partitions[p['name']] = [f for f in FACTS if f[p['column']] == p['value']]
-                trace('ProgressReportEnd', '', "Started reading data from the '%s' partition." % p['name'], t, p['name'],
-                      '%s.%s.%s.%s.%s' % (SERVER, CATALOG, CUBE, MG, p['name']))
+                self.partitions[name] = [f for f in FACTS if f[column] == value]
+                trace('ProgressReportEnd', '', "Started reading data from the '%s' partition." % name, t, name,
+                      '%s.%s.%s.%s.%s' % (SERVER, CATALOG, CUBE, MG, name))
             text = '\n'.join('Dimension %d [%s]  [%s]:%s' % (i, h.dim, h.name, ' '.join('[%s]' % v for v in sorted(k)) if k else '*')
                              for i, (h, k) in enumerate(filters.items()))
             trace('QuerySubcubeVerbose', 'SubcubeVerboseEnd', text + '\nMeasure group: ' + MG, start, MG,
                   '%s.%s.%s.%s' % (SERVER, CATALOG, CUBE, MG))
-        rows = [f for p in wanted for f in self.partitions[p['name']]]
+        rows = [f for p in wanted for f in self.partitions[p[0]]]
         return [f for f in rows if all(k is None or f[c] in k for c, k in keys.items())]
 
     def cell(self, coords):
@@ -303,7 +292,7 @@ def lookup(q, parts):
 
 
 def evaluate(q, node, coords):
-    """Any value: a number, string, None (empty), member, tuple, list of tuples (a set), hierarchy or level."""
+    """A number, string, None (empty), member, tuple, list of tuples (a set) or hierarchy."""
     kind = node[0]
     if kind == 'value':
         return node[1]
@@ -324,21 +313,17 @@ def evaluate(q, node, coords):
     if kind == 'fn':
         return function(q, node[1], node[2], coords)
     if kind == 'not':
-        return not truth(scalar(q, node[1], coords))
+        return not bool(scalar(q, node[1], coords))
     return operate(node[1], scalar(q, node[2], coords), scalar(q, node[3], coords))
 
 
 def setof(q, node, coords):
     value = evaluate(q, node, coords)
-    if isinstance(value, Member):
-        return [(value,)]
-    if isinstance(value, tuple):
-        return [value]
-    if isinstance(value, list):
-        return value
-    if isinstance(value, Hier):
-        return [(coords[value],)]
-    raise CalcError('A set was expected')
+    value = coords[value] if isinstance(value, Hier) else value
+    value = [(value,)] if isinstance(value, Member) else [value] if isinstance(value, tuple) else value
+    if not isinstance(value, list):
+        raise CalcError('A set was expected')
+    return value
 
 
 def at(coords, t):
@@ -347,10 +332,9 @@ def at(coords, t):
 
 def scalar(q, node, coords):
     value = evaluate(q, node, coords)
-    if isinstance(value, (Member, tuple)):
-        return q.cell(at(coords, value if isinstance(value, tuple) else (value,)))
-    if isinstance(value, Hier):
-        return q.cell(coords)
+    value = () if isinstance(value, Hier) else (value,) if isinstance(value, Member) else value
+    if isinstance(value, tuple):
+        return q.cell(at(coords, value))
     if isinstance(value, list):
         raise CalcError('A value was expected but a set was found')
     return value
@@ -362,13 +346,9 @@ def number(v):
     return v
 
 
-def truth(v):
-    return bool(v) if v is not None else False
-
-
 def operate(op, a, b):
     if op in ('OR', 'AND'):
-        return truth(a) or truth(b) if op == 'OR' else truth(a) and truth(b)
+        return bool(a or b) if op == 'OR' else bool(a and b)
     if op in ('=', '<>', '<', '>', '<=', '>='):
         a, b = 0 if a is None else a, 0 if b is None else b
         if isinstance(a, str) != isinstance(b, str):
@@ -400,26 +380,23 @@ def suffix(q, name, value, args, coords):
         if not 0 <= index < len(items):
             raise CalcError('Item index %d is out of range' % index)
         return items[index]
-    if name in ('NAME', 'UNIQUENAME'):
+    if name == 'NAME':
         items = value if isinstance(value, tuple) else (value,)
         if all(isinstance(m, (Member, Hier)) for m in items):
-            return ', '.join(m.uname if name == 'UNIQUENAME' else (m.caption if isinstance(m, Member) else m.name or m.dim) for m in items)
+            return ', '.join(m.caption if isinstance(m, Member) else m.name or m.dim for m in items)
     raise CalcError('.%s cannot be used here' % name.capitalize())
 
 
 def function(q, name, args, coords):
-    if name in ('SUM', 'AVG') and args:
+    if name == 'SUM' and args:
         values = [scalar(q, args[1], at(coords, t)) if len(args) > 1 else q.cell(at(coords, t)) for t in setof(q, args[0], coords)]
         values = [number(v) for v in values if v is not None]
-        return sum(values) / (len(values) if name == 'AVG' else 1) if values else None
+        return sum(values) if values else None
     if name == 'FILTER' and len(args) == 2:
-        return [t for t in setof(q, args[0], coords) if truth(scalar(q, args[1], at(coords, t)))]
-    if name == 'IIF' and len(args) == 3:
-        return evaluate(q, args[1] if truth(scalar(q, args[0], coords)) else args[2], coords)
+        return [t for t in setof(q, args[0], coords) if bool(scalar(q, args[1], at(coords, t)))]
     raise CalcError('The function %s is not supported by this server' % name)
 
 
-# statements
 def check_cube(parts):
     if len(parts) != 1 or parts[0].lower() != '[%s]' % CUBE.lower():
         raise Fault("The cube '%s' was not found in the database '%s'." % ('.'.join(parts), CATALOG))
@@ -496,11 +473,10 @@ def member_xml(m):
 
 
 def axis_info(name, hiers):
-    return '<AxisInfo name="%s">%s</AxisInfo>' % (name, ''.join(
-        '<HierarchyInfo name="%s">%s</HierarchyInfo>' % (escape(h.uname), ''.join('<%s name="%s.[%s]" type="xsd:%s"/>' % (
-            tag, escape(h.uname), prop, kind) for tag, prop, kind in (
-            ('UName', 'MEMBER_UNIQUE_NAME', 'string'), ('Caption', 'MEMBER_CAPTION', 'string'), ('LName', 'LEVEL_UNIQUE_NAME', 'string'),
-            ('LNum', 'LEVEL_NUMBER', 'int'), ('DisplayInfo', 'DISPLAY_INFO', 'unsignedInt')))) for h in hiers))
+    return '<AxisInfo name="%s">%s</AxisInfo>' % (name, ''.join((
+        '<HierarchyInfo name="{0}"><UName name="{0}.[MEMBER_UNIQUE_NAME]" type="xsd:string"/><Caption name="{0}.[MEMBER_CAPTION]" '
+        'type="xsd:string"/><LName name="{0}.[LEVEL_UNIQUE_NAME]" type="xsd:string"/><LNum name="{0}.[LEVEL_NUMBER]" type="xsd:int"/>'
+        '<DisplayInfo name="{0}.[DISPLAY_INFO]" type="xsd:unsignedInt"/></HierarchyInfo>').format(escape(h.uname)) for h in hiers))
 
 
 def serialize(axes, coords, cells):
@@ -529,10 +505,9 @@ def serialize(axes, coords, cells):
 
 
 def execute(session, text):
-    """Runs one statement; returns the mddataset root, or None for statements without a result."""
     if not text.strip():
         return None
-    q, start, is_query = Query(session), time.perf_counter(), re.match(r'\s*(WITH|SELECT)\b', text, re.I)
+    q, start, is_query = Query(session), time.perf_counter(), not re.match(r'\s*(CREATE|ALTER|DROP)\b', text, re.I)
     if is_query:
         trace('QueryBegin', 'MdxQuery', text)
     try:
@@ -569,8 +544,8 @@ def rowsets():
     properties = (('DBMSVersion', '13.0.0'), ('ProviderVersion', '13.0.0'), ('Catalog', CATALOG), ('ServerName', SERVER))
     return {
         'DBSCHEMA_CATALOGS': [{'CATALOG_NAME': CATALOG}],
-        'MDSCHEMA_CUBES': [dict(base, CUBE_TYPE='CUBE')],
-        'MDSCHEMA_DIMENSIONS': [dict(base, DIMENSION_NAME=h.dim, DIMENSION_UNIQUE_NAME='[%s]' % h.dim, DIMENSION_TYPE=2 if h is MEASURES else 3)
+        'MDSCHEMA_CUBES': [base],
+        'MDSCHEMA_DIMENSIONS': [dict(base, DIMENSION_NAME=h.dim, DIMENSION_UNIQUE_NAME='[%s]' % h.dim)
                                 for h in HIERS[::-1]],
         'MDSCHEMA_HIERARCHIES': [dict(base, DIMENSION_UNIQUE_NAME='[%s]' % h.dim, HIERARCHY_NAME=h.name or h.dim, HIERARCHY_UNIQUE_NAME=h.uname,
                                       DEFAULT_MEMBER=h.default.uname) for h in HIERS],
@@ -579,19 +554,17 @@ def rowsets():
         'MDSCHEMA_MEASURES': [dict(base, MEASURE_NAME=m.caption, MEASURE_UNIQUE_NAME=m.uname, MEASUREGROUP_NAME=MG)
                               for m in MEASURES.members],
         'MDSCHEMA_MEASUREGROUPS': [dict(base, MEASUREGROUP_NAME=MG)],
-        'DISCOVER_DATASOURCES': [{'DataSourceName': SERVER, 'DataSourceInfo': 'Data Source=' + SERVER, 'ProviderType': 'MDP',
-                                  'AuthenticationMode': 'Authenticated'}],
-        'DISCOVER_PROPERTIES': [{'PropertyName': n, 'PropertyType': 'string', 'Value': v} for n, v in properties]}
+        'DISCOVER_DATASOURCES': [{'DataSourceName': SERVER, 'DataSourceInfo': 'Data Source=' + SERVER}],
+        'DISCOVER_PROPERTIES': [{'PropertyName': n, 'Value': v} for n, v in properties]}
 
 
 def discover(request, restrictions):
     table = rowsets().get(request.upper())
     if table is None:
         raise Fault("The rowset '%s' is not supported by this server." % request)
-    out = ['<root xmlns="urn:schemas-microsoft-com:xml-analysis:rowset" xmlns:xsd="http://www.w3.org/2001/XMLSchema"><xsd:schema targetNamespace="urn:schemas-microsoft-com:xml-analysis:rowset" '
-           'xmlns:sql="urn:schemas-microsoft-com:xml-sql" elementFormDefault="qualified"><xsd:element name="root"><xsd:complexType>'
-           '<xsd:sequence minOccurs="0" maxOccurs="unbounded"><xsd:element name="row" type="row"/></xsd:sequence></xsd:complexType>'
-           '</xsd:element><xsd:complexType name="row"><xsd:sequence>']
+    out = ['<root xmlns="urn:schemas-microsoft-com:xml-analysis:rowset" xmlns:xsd="http://www.w3.org/2001/XMLSchema">'
+           '<xsd:schema xmlns:sql="urn:schemas-microsoft-com:xml-sql" targetNamespace="urn:schemas-microsoft-com:xml-analysis:rowset" '
+           'elementFormDefault="qualified"><xsd:complexType name="row"><xsd:sequence>']
     out += ['<xsd:element sql:field="%s" name="%s" type="xsd:%s" minOccurs="0"/>' % (c, c, 'int' if isinstance(v, int) else 'string')
             for c, v in table[0].items()]
     out.append('</xsd:sequence></xsd:complexType></xsd:schema>')
@@ -605,8 +578,8 @@ SESSIONS = {}
 ENVELOPE = '<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">%s<soap:Body>%s</soap:Body></soap:Envelope>'
 
 
-def text_of(element):
-    return (element.text or '') if element is not None else ''
+def new_session():
+    return types.SimpleNamespace(members={}, sets={}, subcube={}, defaults={})
 
 
 def handle(body):
@@ -616,7 +589,7 @@ def handle(body):
         tag = h.tag.split('}')[-1]
         if tag == 'BeginSession':
             session_id = str(uuid.uuid4())
-            SESSIONS[session_id] = Session()
+            SESSIONS[session_id] = new_session()
             head = '<soap:Header><Session xmlns="urn:schemas-microsoft-com:xml-analysis" SessionId="%s"/></soap:Header>' % session_id
         elif tag == 'Session':
             session_id = h.get('SessionId')
@@ -624,16 +597,13 @@ def handle(body):
                 raise Fault("The session '%s' was not found." % session_id)
         elif tag == 'EndSession':
             SESSIONS.pop(h.get('SessionId'), None)
-    catalog = text_of(request.find('.//{*}PropertyList/{*}Catalog')) or CATALOG
-    if catalog.lower() != CATALOG.lower():
-        raise Fault("The database '%s' was not found on the server." % catalog)
     if request.tag.endswith('Discover'):
-        restrictions = {r.tag.split('}')[-1]: [text_of(v) for v in r.findall('{*}Value')] or [text_of(r)]
+        restrictions = {r.tag.split('}')[-1]: [v.text or '' for v in r.findall('{*}Value')] or [r.text or '']
                         for r in request.findall('{*}Restrictions/{*}RestrictionList/*')}
         return head, '<DiscoverResponse xmlns="urn:schemas-microsoft-com:xml-analysis"><return>%s</return></DiscoverResponse>' % \
-            discover(text_of(request.find('{*}RequestType')), restrictions)
-    session = SESSIONS.get(session_id) or Session()
-    root = execute(session, text_of(request.find('{*}Command/{*}Statement')))
+            discover(request.findtext('{*}RequestType', ''), restrictions)
+    session = SESSIONS.get(session_id) or new_session()
+    root = execute(session, request.findtext('{*}Command/{*}Statement', ''))
     return head, '<ExecuteResponse xmlns="urn:schemas-microsoft-com:xml-analysis"><return>%s</return></ExecuteResponse>' % (
         root or '<root xmlns="urn:schemas-microsoft-com:xml-analysis:empty"/>')
 
@@ -650,8 +620,8 @@ class Handler(BaseHTTPRequestHandler):
         self.wfile.write(data)
 
     def do_GET(self):
-        # for the AMO stand-in: /meta is the server name, then lines of database, cube, measure group;
-        # /trace?after=ID is the last event id, then the later events, one a line, fields tab-separated and escaped
+        # for the AMO stand-in: /meta is the server name, then database, cube, measure group lines;
+        # /trace?after=ID is the last id, then the later events, one a line, fields tab-separated and escaped
         if self.path == '/meta':
             return self.reply(200, '%s\n%s\t%s\t%s\n' % (SERVER, CATALOG, CUBE, MG), 'text/plain')
         m = re.match(r'/trace\?after=(-?\d+)$', self.path)
@@ -665,23 +635,17 @@ class Handler(BaseHTTPRequestHandler):
     def do_POST(self):
         body = b''
         if self.headers.get('Transfer-Encoding', '').lower() == 'chunked':
-            while True:
-                size = int(self.rfile.readline().split(b';')[0].strip() or b'0', 16)
-                if size == 0:
-                    while self.rfile.readline().strip():
-                        pass
-                    break
-                body += self.rfile.read(size)
-                self.rfile.readline()
+            size = 1
+            while size:
+                size = int(self.rfile.readline().split(b';')[0], 16)
+                body += self.rfile.read(size + 2)[:size]  # the chunk and its CRLF; the last chunk is empty
         else:
             body = self.rfile.read(int(self.headers.get('Content-Length') or 0))
         if not self.headers.get('Authorization'):
             return self.reply(401, 'Authentication required', 'text/plain', [('WWW-Authenticate', 'Basic realm="xmla"')])
-        if self.path.split('?')[0] != '/xmla':
-            return self.reply(404, 'Not found', 'text/plain')
         try:
             self.reply(200, ENVELOPE % handle(body.decode('utf-8-sig')))
-        except (Fault, CalcError, ET.ParseError) as e:  # a CalcError outside a cell fails the statement
+        except Exception as e:  # a Fault, or a CalcError outside a cell
             message = escape(str(e))
             self.reply(500, ENVELOPE % ('', '<soap:Fault><faultcode>XMLAnalysisError.0xc10a0004</faultcode><faultstring>%s</faultstring><detail>'
                                             '<Error ErrorCode="3238658052" Description="%s" Source="Stand-in server" HelpFile=""/></detail>'
