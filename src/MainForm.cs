@@ -516,6 +516,7 @@ namespace MDXStudio
             toolStrip1.SuspendLayout();
             SuspendLayout();
             dockPanel.Dock = DockStyle.Fill;
+            dockPanel.DockRightPortion = 0.35;
             dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
             dockPanel.Name = "dockPanel";
             dockPanel.Theme = new PlainTheme();
