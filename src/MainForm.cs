@@ -132,8 +132,12 @@ namespace MDXStudio
 
         void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Each query window is activated first, since its save prompt saves the active one.
             foreach (IDockContent content in dockPanel.DocumentsToArray())
-                (content as Form).Close();
+            {
+                content.DockHandler.Activate();
+                content.DockHandler.Form.Close();
+            }
             if (m_Trace != null)
                 m_Trace.Stop();
         }
