@@ -196,6 +196,8 @@ namespace MDXStudio.QueryEditor
         void Hide()
         {
             m_AutoCompleteList.Visible = false;
+            // Mono scrolls the editor by copying pixels, the list's among them: repaint it all.
+            m_Editor.Invalidate();
             m_Editor.Focus();
         }
     }
