@@ -198,11 +198,10 @@ namespace Microsoft.AnalysisServices
             m_Thread.Start();
         }
 
+        // Not waiting for the thread: a handler on it may be waiting for the thread that stops it.
         public void Stop()
         {
             m_Running = false;
-            if (m_Thread != null && m_Thread != Thread.CurrentThread)
-                m_Thread.Join();
             m_Thread = null;
         }
 
