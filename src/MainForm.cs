@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -327,7 +328,7 @@ namespace MDXStudio
         /// Runs the text through Query into the Results grid; the trace shows it under the given
         /// description.
         /// </summary>
-        void RunQuery(string queryText, System.Collections.Generic.List<MDXParameter> parameters, string description)
+        void RunQuery(string queryText, List<MDXParameter> parameters, string description)
         {
             if (m_Connection == null)
             {
