@@ -364,10 +364,10 @@ namespace MDXStudio
             (editor.Tag as WigglyLinesPainter).Clear();
             bool changed = window.Changed;
             int selectionStart = editor.SelectionStart;
+            treeViewParse.Nodes.Clear();
             try
             {
                 MDXNode node = new Parser(editor.Text, source).Parse();
-                treeViewParse.Nodes.Clear();
                 AddParseTreeNode(treeViewParse.Nodes, node);
                 treeViewParse.ExpandAll();
                 return node;

@@ -179,12 +179,6 @@ namespace MDXStudio.Tests
         public void ParseColoursFillsTheTreeOrDrawsAWigglyLine()
         {
             Start();
-            Window.MDXEditor.Text = "SELECT {[Measures].[Amount] ON 0 FROM [Sales]";
-            m_Form.toolStripButtonParse_Click(null, null);
-            Assert.Contains("'ON'", Messages);
-            WigglyLinesPainter painter = (WigglyLinesPainter)Window.MDXEditor.Tag;
-            Assert.Equal(1, ((System.Collections.ICollection)typeof(WigglyLinesPainter).GetField("m_Lines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(painter)).Count);
-
             Window.MDXEditor.Text = "SELECT {[Measures].[Amount]} ON 0 FROM [Sales]";
             m_Form.toolStripButtonParse_Click(null, null);
             TreeView tree = Get<TreeView>("treeViewParse");
@@ -192,6 +186,13 @@ namespace MDXStudio.Tests
             Assert.Equal("FROM [Sales]", tree.Nodes[0].Nodes.Cast<TreeNode>().Last().Text);
             Window.MDXEditor.Select(0, 6);
             Assert.Equal(System.Drawing.Color.Blue, Window.MDXEditor.SelectionColor);
+
+            Window.MDXEditor.Text = "SELECT {[Measures].[Amount] ON 0 FROM [Sales]";
+            m_Form.toolStripButtonParse_Click(null, null);
+            Assert.Contains("'ON'", Messages);
+            WigglyLinesPainter painter = (WigglyLinesPainter)Window.MDXEditor.Tag;
+            Assert.Equal(1, ((System.Collections.ICollection)typeof(WigglyLinesPainter).GetField("m_Lines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(painter)).Count);
+            Assert.Empty(tree.Nodes);
         }
 
         [Fact]
