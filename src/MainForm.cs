@@ -161,11 +161,18 @@ namespace MDXStudio
 
         void SaveQuery(QueryWindow window, string path)
         {
-            window.MDXEditor.SaveFile(path, RichTextBoxStreamType.PlainText);
-            window.Tag = path;
-            window.Text = Path.GetFileName(path);
-            window.Changed = false;
-            window.TabText = window.Text;
+            try
+            {
+                window.MDXEditor.SaveFile(path, RichTextBoxStreamType.PlainText);
+                window.Tag = path;
+                window.Text = Path.GetFileName(path);
+                window.Changed = false;
+                window.TabText = window.Text;
+            }
+            catch (Exception ex)
+            {
+                m_MessageLog.WriteErrorMessage(ex.Message);
+            }
         }
 
         void newToolStripMenuItem_Click(object sender, EventArgs e)
@@ -199,7 +206,7 @@ namespace MDXStudio
                 return;
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "MDX files (*.mdx)|*.mdx|All files (*.*)|*.*";
-            dialog.FileName = window.Text + ".mdx";
+            dialog.FileName = window.Tag == null ? window.Text + ".mdx" : window.Text;
             if (dialog.ShowDialog(this) == DialogResult.OK)
                 SaveQuery(window, dialog.FileName);
         }

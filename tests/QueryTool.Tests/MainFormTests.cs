@@ -138,10 +138,15 @@ namespace MDXStudio.Tests
         public void TypingMarksTheTabAndSaveWritesTheFile()
         {
             Start();
+            Window.Tag = Path.Combine(Path.GetTempPath(), "nodir", "failed.mdx");
+            Window.MDXEditor.Text = "SELECT {} ON 0 FROM [Sales]";
+            Call("saveToolStripMenuItem_Click");
+            Assert.Contains("failed.mdx", Messages);
+            Assert.Equal("Query*", Window.TabText);
+            Assert.True(Window.Changed);
+
             string path = Path.Combine(Path.GetTempPath(), "saved.mdx");
             Window.Tag = path;
-            Window.MDXEditor.Text = "SELECT {} ON 0 FROM [Sales]";
-            Assert.Equal("Query*", Window.TabText);
             Call("saveToolStripMenuItem_Click");
             Assert.Equal("SELECT {} ON 0 FROM [Sales]", File.ReadAllText(path));
             Assert.Equal("saved.mdx", Window.TabText);
