@@ -131,13 +131,22 @@ namespace MDXStudio.QueryEditor
                 AdomdRestrictionCollection restrictions = new AdomdRestrictionCollection();
                 restrictions.Add("CATALOG_NAME", connection.CurrentCatalog);
                 restrictions.Add("CUBE_NAME", connection.CurrentCube);
-                for (int i = 0; i < Rowsets.Length; i++)
+                m_CubeKey = null;
+                try
                 {
-                    DataTable table = connection.MetadataConnection.GetSchemaDataSet(Rowsets[i], restrictions).Tables[0];
-                    foreach (DataRow row in table.Rows)
-                        m_CubeItems.Add(new AutoCompleteListItem(row[Columns[i]].ToString(), i));
+                    for (int i = 0; i < Rowsets.Length; i++)
+                    {
+                        DataTable table = connection.MetadataConnection.GetSchemaDataSet(Rowsets[i], restrictions).Tables[0];
+                        foreach (DataRow row in table.Rows)
+                            m_CubeItems.Add(new AutoCompleteListItem(row[Columns[i]].ToString(), i));
+                    }
+                    m_CubeKey = key;
                 }
-                m_CubeKey = key;
+                catch (Exception)
+                {
+                    // The list opens without the cube's items; they are read again the next time.
+                    m_CubeItems.Clear();
+                }
             }
             return m_CubeItems;
         }

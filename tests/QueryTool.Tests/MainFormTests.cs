@@ -217,6 +217,13 @@ namespace MDXStudio.Tests
             intellisense.ProcessKeyDownEvent(editor, new KeyEventArgs(Keys.Enter));
             Assert.Equal("SELECT [Measures].[Quantity]", editor.Text);
             Assert.False(intellisense.m_AutoCompleteList.Visible);
+
+            // When the metadata can't be read, the list opens with the functions and keywords alone.
+            Window.m_Connection.MetadataConnection = new Microsoft.AnalysisServices.AdomdClient.AdomdConnection("Data Source=http://127.0.0.1:1/xmla");
+            Window.m_Connection.CurrentCube = "Other";
+            intellisense.ProcessKeyPressEvent(editor, new KeyPressEventArgs('['), Window.m_Connection);
+            Assert.True(intellisense.m_AutoCompleteList.Visible);
+            Assert.All(intellisense.m_AutoCompleteList.Items.Cast<AutoCompleteListItem>(), i => Assert.True(i.ImageIndex >= 7));
         }
 
         [Fact]
