@@ -69,14 +69,18 @@ namespace MDXStudio.Tracing
 		public static bool StartDialog(IWin32Window pOwner, TracerSetting pSetting)
 		{
 			TracerSettingDialog dlg = new TracerSettingDialog(pSetting);
+			var eventTypes = new List<TraceEventClass>(pSetting.EventTypeList);
+			var properties = new List<string>(pSetting.PropertyList);
 			try
 			{
-				// The setting is edited in place while the user works. The return value only
-				// reports which button closed the dialog.
+				// The setting is edited in place while the user works; unless OK closed the
+				// dialog, the copies taken before put it back as it was.
 				if (dlg.ShowDialog(pOwner) == DialogResult.OK)
 				{
 					return true;
 				}
+				pSetting.EventTypeList = eventTypes;
+				pSetting.PropertyList = properties;
 				return false;
 			}
 			finally

@@ -65,23 +65,28 @@ namespace MDXStudio.Tests
             get { return (QueryWindow)Get<DockPanel>("dockPanel").ActiveDocumentPane.ActiveContent; }
         }
 
-        // Answers the Connect dialog with OK as soon as it shows.
-        void Connect(string server)
+        // Answers the next dialog of the given type as soon as it shows.
+        static void WhenShown<T>(Action<T> answer) where T : Form
         {
-            Settings.Default.Connection_Server = server;
-            Settings.Default.Connection_Options = "User ID=test;Password=test";
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 100;
             timer.Tick += delegate
             {
-                ConnectDialog dialog = Application.OpenForms.OfType<ConnectDialog>().FirstOrDefault();
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
                 if (dialog != null)
                 {
                     timer.Stop();
-                    ((Button)dialog.AcceptButton).PerformClick();
+                    answer(dialog);
                 }
             };
             timer.Start();
+        }
+
+        void Connect(string server)
+        {
+            Settings.Default.Connection_Server = server;
+            Settings.Default.Connection_Options = "User ID=test;Password=test";
+            WhenShown<ConnectDialog>(dialog => ((Button)dialog.AcceptButton).PerformClick());
             Call("connectToolStripMenuItem_Click");
         }
 
@@ -243,6 +248,13 @@ namespace MDXStudio.Tests
             Assert.Contains("Partition 'Sales 2023'", labels);
 
             int rows = grid.Rows.Count;
+            WhenShown<TracerSettingDialog>(dialog =>
+            {
+                ((CheckedListBox)typeof(TracerSettingDialog).GetField("mLstEvents", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).SetItemChecked(0, false);
+                dialog.Close();
+            });
+            Call("traceSettingsToolStripMenuItem_Click");
+            Assert.Equal(TracerSetting.GetFullSetting().EventTypeList, Get<TracerSetting>("m_TracerSetting").EventTypeList);
             Get<TracerSetting>("m_TracerSetting").EventTypeList.RemoveAll(c => c == TraceEventClass.QueryBegin || c == TraceEventClass.QueryEnd);
             typeof(MainForm).GetMethod("StartTrace", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_Form, null);
             Execute("SELECT {[Measures].[Amount]} ON 0 FROM [Sales]");
