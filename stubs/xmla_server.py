@@ -293,6 +293,8 @@ def lookup(q, parts):
 
 def evaluate(q, node, coords):
     """A number, string, None (empty), member, tuple, list of tuples (a set) or hierarchy."""
+    if q.session.cancelled:
+        raise Fault('The operation was cancelled.')
     kind = node[0]
     if kind == 'value':
         return node[1]
@@ -507,6 +509,7 @@ def serialize(axes, coords, cells):
 def execute(session, text):
     if not text.strip():
         return None
+    session.cancelled = False
     q, start, is_query = Query(session), time.perf_counter(), not re.match(r'\s*(CREATE|ALTER|DROP)\b', text, re.I)
     if is_query:
         trace('QueryBegin', 'MdxQuery', text)
@@ -579,7 +582,7 @@ ENVELOPE = '<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="htt
 
 
 def new_session():
-    return types.SimpleNamespace(members={}, sets={}, subcube={}, defaults={})
+    return types.SimpleNamespace(members={}, sets={}, subcube={}, defaults={}, cancelled=False)
 
 
 def handle(body):
@@ -603,7 +606,10 @@ def handle(body):
         return head, '<DiscoverResponse xmlns="urn:schemas-microsoft-com:xml-analysis"><return>%s</return></DiscoverResponse>' % \
             discover(request.findtext('{*}RequestType', ''), restrictions)
     session = SESSIONS.get(session_id) or new_session()
-    root = execute(session, request.findtext('{*}Command/{*}Statement', ''))
+    if request.find('{*}Command/{*}Cancel') is not None:
+        session.cancelled, root = True, None  # the session's running command ends at its next step
+    else:
+        root = execute(session, request.findtext('{*}Command/{*}Statement', ''))
     return head, '<ExecuteResponse xmlns="urn:schemas-microsoft-com:xml-analysis"><return>%s</return></ExecuteResponse>' % (
         root or '<root xmlns="urn:schemas-microsoft-com:xml-analysis:empty"/>')
 

@@ -166,6 +166,18 @@ namespace MDXStudio.Tests
             Assert.Contains("Not connected", Messages);
 
             Connect(Server);
+            string heavy = "[Measures].[Amount]";
+            for (int i = 0; i < 11; i++)
+                heavy = string.Format("SUM({0}.Members, {1})", i % 2 == 0 ? "[Product].[Category]" : "[Date].[Year]", heavy);
+            Window.MDXEditor.Text = "WITH MEMBER [Measures].[X] AS " + heavy + " SELECT {[Measures].[X]} ON 0 FROM [Sales]";
+            m_Form.toolStripButtonExecute_Click(null, null);
+            Pump(300);
+            DateTime cancelled = DateTime.Now;
+            Call("toolStripButtonCancel_Click");
+            Get<Query>("m_Query").WaitForCompletion();
+            Assert.InRange((DateTime.Now - cancelled).TotalSeconds, 0, 3);
+            Assert.Contains("cancelled", Messages);
+
             Execute("SELECT {[Measures].[Amount], [Measures].[Quantity]} ON 0, [Product].[Category].Members ON 1 FROM [Sales] WHERE ([Date].[Year].&[2024])");
             Assert.Contains("Execution complete", Messages);
             Assert.Equal("Amount", Cell(1, 0));
