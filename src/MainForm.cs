@@ -127,7 +127,7 @@ namespace MDXStudio
             CreateToolWindow("Parse Tree", treeViewParse, DockState.DockRight, m_TraceWindow.Pane);
             m_TraceWindow.Activate();
             if (m_Args.Length > 0)
-                LoadQuery(m_QueryWindow, m_Args[0]);
+                LoadOrSaveQuery(m_QueryWindow, m_Args[0], false);
             m_QueryWindow.Activate();
         }
 
@@ -143,27 +143,16 @@ namespace MDXStudio
                 m_Trace.Stop();
         }
 
-        void LoadQuery(QueryWindow window, string path)
+        // Reads the file into the window, or writes the window's text to it; a file that can't be
+        // read or written is reported in Messages and leaves the window as it was.
+        void LoadOrSaveQuery(QueryWindow window, string path, bool save)
         {
             try
             {
-                window.MDXEditor.LoadFile(path, RichTextBoxStreamType.PlainText);
-                window.Tag = path;
-                window.Text = Path.GetFileName(path);
-                window.Changed = false;
-                window.TabText = window.Text;
-            }
-            catch (Exception ex)
-            {
-                m_MessageLog.WriteErrorMessage(ex.Message);
-            }
-        }
-
-        void SaveQuery(QueryWindow window, string path)
-        {
-            try
-            {
-                window.MDXEditor.SaveFile(path, RichTextBoxStreamType.PlainText);
+                if (save)
+                    window.MDXEditor.SaveFile(path, RichTextBoxStreamType.PlainText);
+                else
+                    window.MDXEditor.LoadFile(path, RichTextBoxStreamType.PlainText);
                 window.Tag = path;
                 window.Text = Path.GetFileName(path);
                 window.Changed = false;
@@ -185,7 +174,7 @@ namespace MDXStudio
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "MDX files (*.mdx)|*.mdx|All files (*.*)|*.*";
             if (dialog.ShowDialog(this) == DialogResult.OK)
-                LoadQuery(CreateQueryWindow(Path.GetFileName(dialog.FileName)), dialog.FileName);
+                LoadOrSaveQuery(CreateQueryWindow(Path.GetFileName(dialog.FileName)), dialog.FileName, false);
         }
 
         void saveToolStripMenuItem_Click(object sender, EventArgs e)
@@ -196,7 +185,7 @@ namespace MDXStudio
             if (window.Tag == null)
                 saveAsToolStripMenuItem_Click(sender, e);
             else
-                SaveQuery(window, window.Tag.ToString());
+                LoadOrSaveQuery(window, window.Tag.ToString(), true);
         }
 
         internal void saveAsToolStripMenuItem_Click(object sender, EventArgs e)
@@ -208,7 +197,7 @@ namespace MDXStudio
             dialog.Filter = "MDX files (*.mdx)|*.mdx|All files (*.*)|*.*";
             dialog.FileName = window.Tag == null ? window.Text + ".mdx" : window.Text;
             if (dialog.ShowDialog(this) == DialogResult.OK)
-                SaveQuery(window, dialog.FileName);
+                LoadOrSaveQuery(window, dialog.FileName, true);
         }
 
         void closeToolStripMenuItem_Click(object sender, EventArgs e)
