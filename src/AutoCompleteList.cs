@@ -47,12 +47,14 @@ namespace MDXStudio
 
 						// Text is shifted right by the icon width so it does not overlap the icon.
 						e.Graphics.DrawString(ACItem.Text, e.Font, textBrush, r.Left + imgSize.Width, r.Top);
+						textBrush.Dispose();
 					}
 					else
 					{
 						// Items with ImageIndex -1 draw their text flush left with no icon gap.
 						Brush textBrush = new SolidBrush(e.ForeColor);
 						e.Graphics.DrawString(ACItem.Text, e.Font, textBrush, r.Left, r.Top);
+						textBrush.Dispose();
 					}
 				}
 			}

@@ -81,9 +81,9 @@ namespace MDXStudio
             ListViewItem item = new ListViewItem(c.Hierarchy.Name);
             item.Tag = c;
             item.SubItems.Add(c.Member.Caption);
-            item.EnsureVisible();
             
             m_ListView.Items.Add(item);
+            item.EnsureVisible();
         }
 
         public void UpdateCoordinates(Position tuple, OlapInfoAxis axis)
