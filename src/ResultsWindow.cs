@@ -171,7 +171,7 @@ namespace MDXStudio
         {
             // iPos records the last step reached and is shown as the error text. For example, 13
             // means reading CellInfo failed.
-            int iPos = default(int);
+            int iPos = 0;
             try
             {
                 toolStripDropDownButtonShowCellProp.DropDownItems.Clear();
@@ -179,7 +179,7 @@ namespace MDXStudio
                 VirtualGrid vg = VirtualGrid;
                 iPos = 11;
                 CellSet cs = vg.CellSetBinding;
-                if ((object) cs == null)
+                if (cs == null)
                     return;
                 iPos = 12;
                 OlapInfo oi = cs.OlapInfo;
